@@ -1,0 +1,298 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Static scene registry plus the undo stack and restart checkpoint; the static fields are refilled
+/// in Awake when the scene loads.
+/// </summary>
+public class GameManager : MonoBehaviour
+{
+    public static List<GameObject> BoxesList;
+    public static List<GameObject> BubblesList;
+
+    public static List<GameObject> ButtonList;
+    public static List<GameObject> HiddenBoxesList;
+
+    [SerializeField] public static Stack<GameState> savedStates = new Stack<GameState>();
+    public static GameState restartStates;
+
+    public static SavedElement[] ElementsToSaveOnScene;
+
+    private bool isUndo = false;
+
+
+    void Awake()
+    {
+        ElementsToSaveOnScene = FindObjectsOfType<SavedElement>();
+        BoxesList = new List<GameObject>(GameObject.FindGameObjectsWithTag("Box"));
+        BubblesList = new List<GameObject>(GameObject.FindGameObjectsWithTag("Bubble"));
+        // The initial state is the bottom of the undo stack, and UndoMove never pops it.
+        SaveGameState();
+    }
+
+
+    
+    void Update()
+    {
+       // GetButton plus the isUndo latch repeats undo every 0.2 s while the key is held.
+       if(Input.GetButton("Undo") && !isUndo)
+        {
+            isUndo = true;
+            UndoMove();
+            StartCoroutine(UndoDely());
+        }
+        if (Input.GetButtonDown("Restart"))
+        {
+            Restart();
+            // The restart is pushed as a new state, so it can itself be undone.
+            SaveGameState();
+            StartCoroutine(UndoDely());
+        }
+    }
+
+    public static void ExplodeBubbles()
+    {
+        foreach (var b in BubblesList)
+        {
+            if(b.activeInHierarchy && !b.GetComponent<BubbleSpace.BubbleBubble>().IsExploded)
+            {
+                b.GetComponent<BubbleSpace.BubbleBubble>().Explosion();
+            }
+        }
+    }
+
+    public static bool AnyBoxMoving()
+    {
+        foreach (var b in BubblesList)
+        {
+            if (b.GetComponent<BubbleSpace.BubbleBubble>().IsExploding)
+            {
+                return true;
+            }
+            else if (b.GetComponent<BubbleSpace.BubbleBubble>().isBoxMoving)
+            {
+                return true;
+            }
+        }
+        foreach(var b in BoxesList)
+        {
+            if (b.GetComponent<BubbleSpace.BubbleBoxBase>().isBoxMoving)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    IEnumerator UndoDely()
+    {
+        yield return new WaitForSeconds(0.2f);
+        isUndo = false;
+    }
+
+    IEnumerator DetectAllButtons3Times()
+    {
+        yield return new WaitForFixedUpdate();
+        ResetAllBoxes();
+        ResetAllLight();
+        DetectAllButtons();
+        yield return new WaitForSeconds(0.2f);
+        isUndo = false;
+    }
+    /*             保存当前状态 */
+    public static void SaveGameState()
+    {
+        savedStates.Push(GameState.GetCurrentState());
+    }
+
+    public static void SaveRestartState()
+    {
+        restartStates = GameState.GetCurrentState();
+    }
+
+    public static void UndoMove()
+    {
+        // Needs at least two states: the top one is the current position, and the one below it is
+        // what gets restored.
+        if (savedStates.Count < 2)
+        {
+            Debug.Log("no moves to undo");
+            return;
+        }
+
+        savedStates.Pop();
+        savedStates.Peek().LoadGameState();
+    }
+
+    public static void Restart()
+    {
+        if(restartStates == null)
+        {
+            Debug.Log("cant restart");
+            return;
+        }
+        restartStates.LoadGameState();
+    }
+
+    public static void ResetAllBoxes()
+    {
+        foreach (var b in BoxesList)
+        {
+            Box box = b.GetComponent<Box>();
+            box.CanMove = true;
+            box.isVisited = false;
+        }
+    }
+
+    public static void ResetAllCreaterBoxes()
+    {
+        foreach (var b in BoxesList)
+        {
+            CreaterBox box = b.GetComponent<CreaterBox>();
+            box.CanMove = true;
+            box.isVisited = false;
+        }
+    }
+
+    public static void ResetAllLight()
+    { 
+        foreach(var b in BoxesList)
+        {
+            if(b.transform.Find("Light") != null)
+            {
+                b.transform.Find("Light").gameObject.SetActive(false);
+            }
+        }
+    }
+
+    public static void ResetAllVisitedBoxes(List<Box> boxes)
+    {
+        foreach (var box in boxes)
+        {
+            box.isVisited = false;
+        }
+    }
+
+    public static void ResetAllVisitedCreaterBoxes(List<CreaterBox> boxes)
+    {
+        foreach (var box in boxes)
+        {
+            box.isVisited = false;
+        }
+    }
+
+    public static void ResetAllMovableBoxes(List<Box> boxes)
+    {
+        foreach (var box in boxes)
+        {
+            box.CanMove = true;
+        }
+    }
+
+    public static void ResetAllMovableCreaterBoxes(List<CreaterBox> boxes)
+    {
+        foreach (var box in boxes)
+        {
+            box.CanMove = true;
+        }
+    }
+
+
+    public static void DetectAllButtons()
+    {
+        foreach (var b in ButtonList)
+        {
+            b.GetComponent<Button>().DetectBoxes();
+        }
+    }
+}
+
+/// <summary>
+/// Snapshot of scene state. Values are queued in ElementsToSaveOnScene order, so load depends on
+/// that array keeping the same order and length.
+/// </summary>
+[System.Serializable]
+public class GameState
+{
+    public Vector3 playerPos;
+    public Queue<Vector3> boxPositions;
+    public Queue<bool> isBoxesInSea;
+    public Queue<bool> isBoxesInEmpty;
+    public Queue<bool> isBubbleExploded;
+    public Queue<bool> isBubbleExplosion;
+
+    public static GameState GetCurrentState()
+    {
+        GameState state = new GameState();
+
+        state.boxPositions = new Queue<Vector3>();
+        state.isBoxesInSea = new Queue<bool>();
+        state.isBoxesInEmpty = new Queue<bool>();
+        state.isBubbleExploded = new Queue<bool>();
+        state.isBubbleExplosion = new Queue<bool>();
+
+        foreach (var element in GameManager.ElementsToSaveOnScene)
+        {
+            if (element.type == SavedElement.Type.Player)
+            {
+                state.playerPos = element.transform.position;
+            }
+            else if (element.type == SavedElement.Type.Box)
+            {
+                state.boxPositions.Enqueue(element.transform.position);
+                // Objects tagged Box store isInEmpty; all other Box-type elements are treated as
+                // bubbles and store two flags. Each queue only gets entries for its own kind.
+                if (element.gameObject.tag == "Box")
+                {
+                    state.isBoxesInEmpty.Enqueue(element.gameObject.GetComponent<BubbleSpace.BubbleBox>().isInEmpty);
+                }
+                else
+                {
+                    state.isBubbleExploded.Enqueue(element.gameObject.GetComponent<BubbleSpace.BubbleBubble>().IsExploded);
+                    state.isBubbleExplosion.Enqueue(element.gameObject.GetComponent<BubbleSpace.BubbleBubble>().IsExplosion);
+                }
+            }
+        }
+
+        return state;
+    }
+
+    public void LoadGameState()
+    {
+        // Dequeues from copies so a snapshot stays intact and can be loaded many times, both for
+        // Restart and for repeated undo peeks.
+        var copyBoxPositions = new Queue<Vector3>(boxPositions);
+        var copyIsBoxesInEmpty = new Queue<bool>(isBoxesInEmpty);
+        var copyIsBubbleExploded = new Queue<bool>(isBubbleExploded);
+        var copyIsBubbleExplosion = new Queue<bool>(isBubbleExplosion);
+
+        foreach (var element in GameManager.ElementsToSaveOnScene)
+        {
+            if (element.type == SavedElement.Type.Player)
+            {
+                element.transform.position = playerPos;
+            }
+            else if(element.type == SavedElement.Type.Box)
+            {
+                element.transform.position = copyBoxPositions.Dequeue();
+                if (element.gameObject.tag == "Box")
+                {
+                    element.gameObject.GetComponent<BubbleSpace.BubbleBox>().isInEmpty = copyIsBoxesInEmpty.Dequeue();
+                    // Deactivates a box that is in empty, which also hides it from raycasts.
+                    element.gameObject.SetActive(!element.gameObject.GetComponent<BubbleSpace.BubbleBox>().isInEmpty);
+                }
+                else
+                {
+                    element.gameObject.GetComponent<BubbleSpace.BubbleBubble>().IsExploded = copyIsBubbleExploded.Dequeue();
+                    element.gameObject.GetComponent<BubbleSpace.BubbleBubble>().IsExplosion = copyIsBubbleExplosion.Dequeue();
+                    element.gameObject.SetActive(!element.gameObject.GetComponent<BubbleSpace.BubbleBubble>().IsExploded);
+                    element.gameObject.GetComponent<BubbleSpace.BubbleBubble>().sprite.SetActive(!element.gameObject.GetComponent<BubbleSpace.BubbleBubble>().IsExploded);
+                }
+            }
+
+        }
+
+    }
+}
