@@ -60,8 +60,8 @@ namespace UnityEngine
         internal static void StartCoroutine(Component owner, IEnumerator body)
         {
             Routine routine = new Routine { owner = owner, body = body };
-            routines.Add(routine);
             Advance(routine);
+            if (!routine.done && owner.gameObject.activeInHierarchy) routines.Add(routine);
         }
 
         internal static void StopInactiveCoroutines()
@@ -81,7 +81,10 @@ namespace UnityEngine
             if (routine.wait is WaitForSeconds w) routine.resumeAt = time + w.seconds;
         }
 
-        /// <summary>Due coroutines resume in the order they were started.</summary>
+        /// <summary>
+        /// Due coroutines resume in the order they first yielded, as in Unity: a coroutine started by
+        /// another before that one's first yield comes first.
+        /// </summary>
         private static void Resume(System.Func<Routine, bool> due)
         {
             foreach (Routine r in routines.ToArray())

@@ -26,6 +26,11 @@ public class CreaterBox : MonoBehaviour
     private SpriteRenderer boxSprite;
     private List<CreaterBox> boxesMoveWith;
 
+    void Start()
+    {
+        FirstIsBoxInSea();
+    }
+
     //Box bases move detect
     /// <summary>
     /// box can be moving or not
@@ -328,6 +333,7 @@ public class CreaterBox : MonoBehaviour
 
     public IEnumerator GridMoveBoxInSea(Vector3 direction, float timeToMove)
     {
+        isBoxMoving = true;
         float elapsedTime = 0;
         origPos = transform.position;
         targetPos = origPos + direction;

@@ -28,6 +28,11 @@ public class GameManager : MonoBehaviour
         ElementsToSaveOnScene = FindObjectsOfType<SavedElement>();
         BoxesList = new List<GameObject>(GameObject.FindGameObjectsWithTag("Box"));
         BubblesList = new List<GameObject>(GameObject.FindGameObjectsWithTag("Bubble"));
+        ButtonList = new List<GameObject>(GameObject.FindGameObjectsWithTag("Button"));
+        // Each level starts its own undo stack, and has no restart state until its player stands on a
+        // restart point.
+        savedStates = new Stack<GameState>();
+        restartStates = null;
         // The initial state is the bottom of the undo stack, and UndoMove never pops it.
         SaveGameState();
     }
@@ -41,14 +46,14 @@ public class GameManager : MonoBehaviour
         {
             isUndo = true;
             UndoMove();
-            StartCoroutine(UndoDely());
+            StartCoroutine(ButtonList.Count > 0 ? DetectAllButtons3Times() : UndoDely());
         }
         if (Input.GetButtonDown("Restart"))
         {
             Restart();
             // The restart is pushed as a new state, so it can itself be undone.
             SaveGameState();
-            StartCoroutine(UndoDely());
+            StartCoroutine(ButtonList.Count > 0 ? DetectAllButtons3Times() : UndoDely());
         }
     }
 
@@ -242,13 +247,21 @@ public class GameState
             else if (element.type == SavedElement.Type.Box)
             {
                 state.boxPositions.Enqueue(element.transform.position);
-                // Objects tagged Box store isInEmpty; all other Box-type elements are treated as
-                // bubbles and store two flags. Each queue only gets entries for its own kind.
-                if (element.gameObject.tag == "Box")
+                // Bubble boxes store isInEmpty, bubbles two flags, and sea and strong-man boxes whether
+                // they are in the sea. Each queue only gets entries for its own kind.
+                if (element.gameObject.GetComponent<BubbleSpace.BubbleBox>() != null)
                 {
                     state.isBoxesInEmpty.Enqueue(element.gameObject.GetComponent<BubbleSpace.BubbleBox>().isInEmpty);
                 }
-                else
+                else if (element.gameObject.GetComponent<CreaterBox>() != null)
+                {
+                    state.isBoxesInSea.Enqueue(element.gameObject.GetComponent<CreaterBox>().IsInSea);
+                }
+                else if (element.gameObject.GetComponent<StrongManBox>() != null)
+                {
+                    state.isBoxesInSea.Enqueue(element.gameObject.GetComponent<StrongManBox>().IsInSea);
+                }
+                else if (element.gameObject.GetComponent<BubbleSpace.BubbleBubble>() != null)
                 {
                     state.isBubbleExploded.Enqueue(element.gameObject.GetComponent<BubbleSpace.BubbleBubble>().IsExploded);
                     state.isBubbleExplosion.Enqueue(element.gameObject.GetComponent<BubbleSpace.BubbleBubble>().IsExplosion);
@@ -265,6 +278,7 @@ public class GameState
         // Restart and for repeated undo peeks.
         var copyBoxPositions = new Queue<Vector3>(boxPositions);
         var copyIsBoxesInEmpty = new Queue<bool>(isBoxesInEmpty);
+        var copyIsBoxesInSea = new Queue<bool>(isBoxesInSea);
         var copyIsBubbleExploded = new Queue<bool>(isBubbleExploded);
         var copyIsBubbleExplosion = new Queue<bool>(isBubbleExplosion);
 
@@ -277,13 +291,30 @@ public class GameState
             else if(element.type == SavedElement.Type.Box)
             {
                 element.transform.position = copyBoxPositions.Dequeue();
-                if (element.gameObject.tag == "Box")
+                if (element.gameObject.GetComponent<BubbleSpace.BubbleBox>() != null)
                 {
                     element.gameObject.GetComponent<BubbleSpace.BubbleBox>().isInEmpty = copyIsBoxesInEmpty.Dequeue();
                     // Deactivates a box that is in empty, which also hides it from raycasts.
                     element.gameObject.SetActive(!element.gameObject.GetComponent<BubbleSpace.BubbleBox>().isInEmpty);
                 }
-                else
+                else if (element.gameObject.GetComponent<CreaterBox>() != null)
+                {
+                    element.gameObject.GetComponent<CreaterBox>().IsInSea = copyIsBoxesInSea.Dequeue();
+                    element.gameObject.GetComponent<CreaterBox>().ChangeSeaState();
+                }
+                else if (element.gameObject.GetComponent<StrongManBox>() != null)
+                {
+                    // Sets the layer, tag and transparency that StrongManBox.IsBoxInSea gives a box
+                    // entering or leaving the sea.
+                    StrongManBox box = element.gameObject.GetComponent<StrongManBox>();
+                    box.IsInSea = copyIsBoxesInSea.Dequeue();
+                    box.gameObject.layer = box.IsInSea ? 12 : 7;
+                    box.gameObject.tag = box.IsInSea ? "BoxInSea" : "Box";
+                    Color color = box.GetComponent<SpriteRenderer>().color;
+                    color.a = box.IsInSea ? 0.5f : 1f;
+                    box.GetComponent<SpriteRenderer>().color = color;
+                }
+                else if (element.gameObject.GetComponent<BubbleSpace.BubbleBubble>() != null)
                 {
                     element.gameObject.GetComponent<BubbleSpace.BubbleBubble>().IsExploded = copyIsBubbleExploded.Dequeue();
                     element.gameObject.GetComponent<BubbleSpace.BubbleBubble>().IsExplosion = copyIsBubbleExplosion.Dequeue();

@@ -240,7 +240,7 @@ public class StrongManBox : MonoBehaviour
             RaycastHit2D hit = Physics2D.Raycast(transform.position + curDirection, curDirection, 0.1f, LayerMask.GetMask("BoxInSea", "Wall", "Underground"));
             if (hit.collider != null)
             {
-                if (hit.collider.tag == "Wall")
+                if (hit.collider.tag == "Wall" || hit.collider.tag == "Underground")
                 {
                     canThisBoxMove = false;
                     return false;

@@ -64,6 +64,6 @@ public class SY_InLevelMenuScript : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-
+        PressToPause();
     }
 }
