@@ -13,6 +13,16 @@ public static class Scenes
         return game.Run("click Start", "click level");
     }
 
+    /// <summary>
+    /// A level of that kind from its object rows; the floor, unless given, is bare but for a player
+    /// target under the top left wall, which keeps the level from counting as passed.
+    /// </summary>
+    public static Game Play(string kind, string objects, string floor = null, string header = "")
+    {
+        floor ??= "p" + string.Concat(objects.Skip(1).Select(c => c == '\n' ? '\n' : '.'));
+        return Play($"kind {kind}\n{header}\n{floor}\n\n{objects}");
+    }
+
     public static Game Run(this Game game, params string[] commands)
     {
         foreach (string command in commands) Assert.True(game.Command(command), command);
