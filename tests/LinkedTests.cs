@@ -1,0 +1,29 @@
+using Xunit;
+
+public class LinkedTests
+{
+    [Theory]
+    [InlineData("#PBB..#\n#..B..#", "#.PBB.#\n#...B.#")]
+    [InlineData("#..B#.#\n#PBB..#", "#..B#.#\n#.PBB.#")]
+    [InlineData("#..a#.#\n#PBa..#", "#..a#.#\n#PBa..#")]
+    public void APushMovesTheTouchingGroupButWhatAWallHolds(string rows, string after)
+    {
+        Game game = Scenes.Play("linked", $"#######\n{rows}\n#######");
+
+        Assert.Equal($"#######\n{after}\n#######", game.Run("right").Grid());
+    }
+
+    [Theory]
+    [InlineData(3, "#.***.#\n#..P..#\n#.....#\n#B....#")]
+    [InlineData(2, "#.***.#\n#..P..#\n#.....#\n#H....#")]
+    public void AChainLinkingThePlatesLightsAndWithTheCountRevealsTheHiddenBoxes(int energize, string after)
+    {
+        Game game = Scenes.Play("linked", "#######\n#.....#\n#.B.B.#\n#..B..#\n#..P..#\n#H....#\n#######",
+            "p......\n.......\n..+.-..\n.......\n.......\n.......\n.......", $"energize {energize}\n");
+
+        game.Run("up");
+        Assert.Equal($"#######\n#.....#\n{after}\n#######", game.Grid());
+        game.Run("up");
+        Assert.Equal("#######\n#.BBB.#\n#.+P-.#\n#.....#\n#.....#\n#H....#\n#######", game.Grid());
+    }
+}
