@@ -13,14 +13,19 @@ public static class Scenes
         return game.Run("click Start", "click level");
     }
 
-    /// <summary>
-    /// A level of that kind from its object rows; the floor, unless given, is bare but for a player
-    /// target under the top left wall, which keeps the level from counting as passed.
-    /// </summary>
     public static Game Play(string kind, string objects, string floor = null, string header = "")
     {
+        return Play(Level(kind, objects, floor, header));
+    }
+
+    /// <summary>
+    /// A level's text from its object rows; the floor, unless given, is bare but for a player target
+    /// under the top left wall, which keeps the level from counting as passed.
+    /// </summary>
+    public static string Level(string kind, string objects, string floor = null, string header = "")
+    {
         floor ??= "p" + string.Concat(objects.Skip(1).Select(c => c == '\n' ? '\n' : '.'));
-        return Play($"kind {kind}\n{header}\n{floor}\n\n{objects}");
+        return $"kind {kind}\n{header}\n{floor}\n\n{objects}";
     }
 
     public static Game Run(this Game game, params string[] commands)
