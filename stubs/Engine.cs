@@ -37,7 +37,6 @@ namespace UnityEngine
             frame++;
             time += FrameTime;
             Time.deltaTime = FrameTime;
-            Time.time = (float)time;
             Input.NextFrame();
             SceneManager.LoadPending();
             SendToAll(null);

@@ -142,8 +142,10 @@ namespace UnityEngine
     public class AudioSource : Component
     {
         public AudioClip clip;
-        public int timesPlayed;
-        public void Play() => timesPlayed++;
+
+        public void Play()
+        {
+        }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -177,7 +179,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float time { get; internal set; }
     }
 
     public static class Debug
