@@ -125,11 +125,12 @@ public class Game
     /// <summary>The active scene's name, then the level's grid or the menu's clickable names and moving parts.</summary>
     public string Screen()
     {
+        string fade = fadePage != null && fadePage.gameObject.activeInHierarchy ? $"fade: {fadePage.color.a:0.00}" : null;
+        if (level != null) return SceneManager.GetActiveScene().name + "\n" + level.Screen(fade);
         List<string> lines = new List<string> { SceneManager.GetActiveScene().name };
-        if (level != null) lines.Add(level.Screen());
-        else lines.Add("clickable: " + string.Join(" ", clicks.Keys.Where(c => c.activeInHierarchy).Select(c => c.name)));
+        lines.Add("clickable: " + string.Join(" ", clicks.Keys.Where(c => c.activeInHierarchy).Select(c => c.name)));
         lines.AddRange(shownPositions.Select(r => $"{r.name}: {r.anchoredPosition}"));
-        if (fadePage != null && fadePage.gameObject.activeInHierarchy) lines.Add($"fade: {fadePage.color.a:0.00}");
+        if (fade != null) lines.Add(fade);
         return string.Join("\n", lines);
     }
 }

@@ -238,9 +238,9 @@ public class Level
 
     /// <summary>
     /// The grid, each cell showing its topmost active piece (the player over boxes over sunk boxes),
-    /// else its floor; then whether the win display and pause menu show, and the live camera.
+    /// else its floor; then whether the win display and pause menu show, the fade and the live camera.
     /// </summary>
-    public string Screen()
+    public string Screen(string fade)
     {
         char[][] cells = floor.Select(row => row.ToCharArray()).ToArray();
         int[][] depth = cells.Select(row => new int[row.Length]).ToArray();
@@ -257,6 +257,7 @@ public class Level
             cells[r][c] = shown;
         }
         string status = $"win: {(winDisplay.activeSelf ? "yes" : "no")}  pause: {(pauseMenu.activeSelf ? "yes" : "no")}";
+        if (fade != null) status += "  " + fade;
         if (cameras.Count > 0) status += "  camera: " + cameras.OrderByDescending(c => c.Priority).First().name;
         return string.Join("\n", cells.Select(row => new string(row))) + "\n" + status;
     }

@@ -3,12 +3,14 @@ using Xunit;
 public class LinkedTests
 {
     [Theory]
-    [InlineData("#PBB..#\n#..B..#", "#.PBB.#\n#...B.#")]
-    [InlineData("#..B#.#\n#PBB..#", "#..B#.#\n#.PBB.#")]
-    [InlineData("#..a#.#\n#PBa..#", "#..a#.#\n#PBa..#")]
-    public void APushMovesTheTouchingGroupButWhatAWallHolds(string rows, string after)
+    [InlineData("linked", "#PBB..#\n#..B..#", "#.PBB.#\n#...B.#")]
+    [InlineData("linked", "#..B#.#\n#PBB..#", "#..B#.#\n#.PBB.#")]
+    [InlineData("linked", "#..a#.#\n#PBa..#", "#..a#.#\n#PBa..#")]
+    [InlineData("sea", "#..B#.#\n#PBB..#", "#..B#.#\n#.PBB.#")]
+    [InlineData("sea", "#..a#.#\n#PBa..#", "#..a#.#\n#PBa..#")]
+    public void APushMovesTheTouchingGroupButWhatAWallHolds(string kind, string rows, string after)
     {
-        Game game = Scenes.Play("linked", $"#######\n{rows}\n#######");
+        Game game = Scenes.Play(kind, $"#######\n{rows}\n#######");
 
         Assert.Equal($"#######\n{after}\n#######", game.Run("right").Grid());
     }

@@ -12,16 +12,6 @@ public class SeaTests
         Assert.Equal("#######\n#.P_~.#\n#######", game.Run("left").Grid());
     }
 
-    [Theory]
-    [InlineData("#..B#.#\n#PBB..#", "#..B#.#\n#.PBB.#")]
-    [InlineData("#..a#.#\n#PBa..#", "#..a#.#\n#PBa..#")]
-    public void APushMovesTheTouchingGroupButWhatAWallHolds(string rows, string after)
-    {
-        Game game = Scenes.Play("sea", $"#######\n{rows}\n#######");
-
-        Assert.Equal($"#######\n{after}\n#######", game.Run("right").Grid());
-    }
-
     [Fact]
     public void AGroupSinksOnlyWhenItStandsWhollyOverOpenSea()
     {
