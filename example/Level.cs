@@ -69,6 +69,7 @@ public class Level
         }
 
         Dictionary<char, List<GameObject>> locked = new Dictionary<char, List<GameObject>>();
+        Vector3 playerAt = Vector3.zero;
         for (int r = 0; r < grid.Length; r++)
         {
             for (int c = 0; c < grid[r].Length; c++)
@@ -78,7 +79,7 @@ public class Level
                 string name = $"{glyph}{c}_{r}";
                 if (glyph == '#') pieces.Add((Piece(name, at, "Wall", "Wall"), glyph));
                 else if (glyph == '^') pieces.Add((Piece(name, at, "Spike", "Spike"), glyph));
-                else if (glyph == 'P') Player(at);
+                else if (glyph == 'P') playerAt = at;
                 else if (glyph == 'o') Bubble(name, at);
                 else if (glyph == 'H')
                 {
@@ -102,6 +103,9 @@ public class Level
             }
         }
         foreach (List<GameObject> group in locked.Values) Lock(group);
+        // Made after the boxes, so that the restart state its Start may save sees them after their own
+        // Start has sunk those that stand in the sea.
+        Player(playerAt);
 
         string[][] areas = header.Where(h => h[0] == "camera").ToArray();
         for (int i = 0; i < areas.Length; i++)
