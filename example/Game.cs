@@ -106,7 +106,8 @@ public class Game
         return true;
     }
 
-    private static void HoldOneFrame(Action<bool> hold)
+    /// <summary>Holds an axis, button or key for one frame.</summary>
+    public static void HoldOneFrame(Action<bool> hold)
     {
         hold(true);
         Engine.Step();

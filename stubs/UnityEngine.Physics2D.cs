@@ -8,13 +8,11 @@ namespace UnityEngine
 {
     public class Collider2D : Component
     {
-        internal virtual Vector2 extent => Vector2.one;
     }
 
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size = Vector2.one;
-        internal override Vector2 extent => size;
     }
 
     public struct RaycastHit2D
@@ -40,14 +38,14 @@ namespace UnityEngine
     public static class Physics2D
     {
         /// <summary>Colliders of active objects on the mask's layers, in the order they were made.</summary>
-        private static IEnumerable<Collider2D> Colliders(int layerMask)
+        private static IEnumerable<BoxCollider2D> Colliders(int layerMask)
         {
-            return Engine.objects.Where(o => o.activeInHierarchy && (layerMask & 1 << o.layer) != 0).SelectMany(o => o.components.OfType<Collider2D>());
+            return Engine.objects.Where(o => o.activeInHierarchy && (layerMask & 1 << o.layer) != 0).SelectMany(o => o.components.OfType<BoxCollider2D>());
         }
 
-        private static (Vector2 min, Vector2 max) Bounds(Collider2D c)
+        private static (Vector2 min, Vector2 max) Bounds(BoxCollider2D c)
         {
-            Vector2 centre = c.transform.position, half = c.extent * 0.5f;
+            Vector2 centre = c.transform.position, half = c.size * 0.5f;
             return (centre - half, centre + half);
         }
 
@@ -59,7 +57,7 @@ namespace UnityEngine
         {
             Vector2 d = direction.normalized;
             RaycastHit2D best = new RaycastHit2D();
-            foreach (Collider2D c in Colliders(layerMask))
+            foreach (BoxCollider2D c in Colliders(layerMask))
             {
                 var (min, max) = Bounds(c);
                 float enter = 0, exit = distance;

@@ -10,13 +10,6 @@ public class MenuTests
         for (int i = 0; i < count; i++) Engine.Step();
     }
 
-    private static void Press(Action<bool> hold)
-    {
-        hold(true);
-        Engine.Step();
-        hold(false);
-    }
-
     [Fact]
     public void TheGoalIsMetWhileTheRightObjectsStandOnTheTargetsAndThenTheNextLevelLoads()
     {
@@ -30,10 +23,10 @@ public class MenuTests
         });
         Assert.Equal("win: no  pause: no", game.Status());
 
-        Press(held => Input.SetAxis("Horizontal", held ? 1 : 0));
+        Game.HoldOneFrame(held => Input.SetAxis("Horizontal", held ? 1 : 0));
         Frames(20);
         Assert.StartsWith("win: yes", game.Screen().Split('\n')[4]);
-        Press(held => Input.SetAxis("Horizontal", held ? -1 : 0));
+        Game.HoldOneFrame(held => Input.SetAxis("Horizontal", held ? -1 : 0));
         Frames(20);
         Assert.StartsWith("win: no", game.Screen().Split('\n')[4]);
 
@@ -45,7 +38,7 @@ public class MenuTests
     {
         Game game = Scenes.Play("bubble", "#####\n#P..#\n#####");
 
-        Press(held => Input.SetKey(KeyCode.Alpha1, held));
+        Game.HoldOneFrame(held => Input.SetKey(KeyCode.Alpha1, held));
         Frames(59);
 
         Assert.EndsWith("fade: 0.40", game.Screen());
