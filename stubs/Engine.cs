@@ -58,6 +58,11 @@ namespace UnityEngine
 
         internal static void StartCoroutine(Component owner, IEnumerator body)
         {
+            if (!owner.gameObject.activeInHierarchy)
+            {
+                Debug.Log("Coroutine couldn't be started because the game object '" + owner.gameObject.name + "' is inactive!");
+                return;
+            }
             Routine routine = new Routine { owner = owner, body = body };
             Advance(routine);
             if (!routine.done && owner.gameObject.activeInHierarchy) routines.Add(routine);

@@ -41,6 +41,16 @@ public class BubbleTests
         Assert.Equal("######\n#.Pa.#\n#..a##\n######", game.Grid());
     }
 
+    [Fact]
+    public void ALockedBoxWhosePartnerFellIsPushedOnAlone()
+    {
+        Game game = Scenes.Play("bubble", "######\n#Pa..#\n#.a..#\n######", "p.....\n......\n...x..\n......");
+
+        game.Run("right", "right");
+        Assert.Equal("######\n#..Pa#\n#..x.#\n######", game.Grid());
+        Assert.Equal("######\n#.P.a#\n#..x.#\n######", game.Run("left").Grid());
+    }
+
     [Theory]
     [InlineData("#Poo..#", "#.Poo.#")]
     [InlineData("#Poo#.#", "#Poo#.#")]
