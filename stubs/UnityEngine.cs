@@ -78,7 +78,7 @@ namespace UnityEngine
     {
         internal bool started;
 
-        /// <summary>Runs the routine at once up to its first yield; the frame loop resumes it.</summary>
+        /// <summary>Runs the routine at once up to its first yield, unless the object is inactive; the frame loop resumes it.</summary>
         public Coroutine StartCoroutine(System.Collections.IEnumerator routine)
         {
             Engine.StartCoroutine(this, routine);
