@@ -42,7 +42,7 @@ public class Box : MonoBehaviour
                 else
                 {
                     CanMove = InfluencedBox_Col.gameObject.GetComponent<Box>().MoveDetect(curDirection);
-                    if (CanMove)
+                    if (!CanMove)
                     {
                         return false;
                     }

@@ -38,9 +38,8 @@ public class CreaterBox : MonoBehaviour
     public bool MoveDetect(Vector3 curDirection)
     {
         // Probes a small square 1.25 units ahead, past the edge of this box, so it sees the next
-        // cell's box or wall and not itself. Note that it returns false both when a wall is hit
-        // and when the next box can move, so CanMove, not the return value, carries the wall
-        // result up the chain.
+        // cell's box or wall and not itself. It returns false when a wall, or a box that cannot
+        // move, is ahead, and CanMove carries the same result up the chain.
         Collider2D[] hitTable = Physics2D.OverlapBoxAll((Vector2)(transform.position + curDirection * 1.25f), new Vector2(0.1f,0.1f), 0, LayerMask.GetMask("Box", "Wall"));
         if (hitTable.Length > 0)
         {
@@ -52,12 +51,12 @@ public class CreaterBox : MonoBehaviour
                     return false;
                 }
                 CanMove = hitted.gameObject.GetComponent<CreaterBox>().MoveDetect(curDirection);
-                if (CanMove)
+                if (!CanMove)
                 {
                     return false;
                 }
             }
-            // All boxes hit were blocked but none was a wall.
+            // Every box hit can move.
             return true;
         }
         else // if there didn't hitted box, the method is true
