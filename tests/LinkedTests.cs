@@ -28,4 +28,14 @@ public class LinkedTests
         game.Run("up");
         Assert.Equal("#######\n#.BBB.#\n#.+P-.#\n#.....#\n#.....#\n#H....#\n#######", game.Grid());
     }
+
+    [Fact]
+    public void ABoxJoiningTheChainOfTheCountHidesTheHiddenBoxesAgain()
+    {
+        Game game = Scenes.Play("linked", "#######\n#.BBB.#\n#.....#\n#..B..#\n#..P..#\n#H....#\n#######",
+            "p......\n..+.-..\n.......\n.......\n.......\n.......\n.......", "energize 3\n");
+
+        Assert.EndsWith("#B....#\n#######", game.Run("left", "right").Grid());
+        Assert.Equal("#######\n#.***.#\n#..*..#\n#..P..#\n#.....#\n#H....#\n#######", game.Run("up").Grid());
+    }
 }

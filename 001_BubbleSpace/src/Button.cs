@@ -33,7 +33,7 @@ public class Button : MonoBehaviour
                     }
                 }
                 // The hidden boxes turn pushable only when the linking chain holds exactly
-                // NumToEnergize boxes; a longer or shorter chain lights up but reveals nothing.
+                // NumToEnergize boxes; a longer or shorter chain lights up but hides them again.
                 if (connectedBoxes.Count == NumToEnergize)
                 {
                     foreach (GameObject box in HiddenBoxes)
@@ -45,6 +45,16 @@ public class Button : MonoBehaviour
                         box.transform.Find("HiddenLight").gameObject.SetActive(false);
                         box.transform.Find("SquareLight").gameObject.SetActive(true);
 
+                    }
+                }
+                else
+                {
+                    foreach (GameObject box in HiddenBoxes)
+                    {
+                        box.layer = 8;
+                        box.tag = "Wall";
+                        box.transform.Find("HiddenLight").gameObject.SetActive(true);
+                        box.transform.Find("SquareLight").gameObject.SetActive(false);
                     }
                 }
             }
