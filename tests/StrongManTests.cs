@@ -24,12 +24,14 @@ public class StrongManTests
         Assert.Equal($"########\n{after}\n########", game.Run("right").Grid());
     }
 
-    [Fact]
-    public void ALockedGroupSlidesAsOneAndIsHeldAsOne()
+    [Theory]
+    [InlineData("#Pa...#\n#.a.###", "#P.a..#\n#..a###")]
+    [InlineData("#Pa...#\n#.a...#", "#P...a#\n#....a#")]
+    public void ALockedGroupSlidesAsOneAndIsHeldAsOne(string rows, string after)
     {
-        Game game = Scenes.Play("strongman", "#######\n#Pa...#\n#.a.###\n#######");
+        Game game = Scenes.Play("strongman", $"#######\n{rows}\n#######");
 
-        Assert.Equal("#######\n#P.a..#\n#..a###\n#######", game.Run("right").Grid());
+        Assert.Equal($"#######\n{after}\n#######", game.Run("right").Grid());
     }
 
     [Fact]
@@ -40,5 +42,9 @@ public class StrongManTests
 
         game.Run("down", "down", "down", "left");
         Assert.Equal("#.#~~P=#", game.Grid().Split('\n')[3]);
+
+        game = Scenes.Play("strongman", "#######\n#P....#\n#a....#\n#a....#\n#######",
+            "p......\n.......\n.~~~~=.\n.~~~~=.\n.......");
+        Assert.Equal("#######\n#.....#\n#~~~P=#\n#~~~_=#\n#######", game.Run("down", "left").Grid());
     }
 }

@@ -294,11 +294,16 @@ public class StrongManBox : MonoBehaviour
         }
         IsBoxOnSand();
         // A dry box off sand goes on sliding, because each finished cell starts another push step;
-        // sand or sea ends it.
+        // sand or sea ends it. The members of a locked group arrive in the same frame: after one more
+        // frame the first of them starts the group's next step, and the others, moving again, leave it.
         if (isBoxMoving && !IsInSea && !IsOnSand)
         {
             isBoxMoving = false;
-            MoveBoxController(direction, timeToMove);
+            yield return null;
+            if (!isBoxMoving)
+            {
+                MoveBoxController(direction, timeToMove);
+            }
         }
     }
 
@@ -339,8 +344,14 @@ public class StrongManBox : MonoBehaviour
         {
             hit.collider.transform.SetParent(manParent);
         }
-        // Floating boxes drift on until the search finds no free box.
-        MoveBoxInSeaController(direction, timeToMove);
+        // Floating boxes drift on until the search finds no free box; as above, one member of a
+        // locked group starts the group's next step.
+        isBoxMoving = false;
+        yield return null;
+        if (!isBoxMoving)
+        {
+            MoveBoxInSeaController(direction, timeToMove);
+        }
     }
     public void IsBoxInSea()
     {
