@@ -42,6 +42,18 @@ public class UndoTests
     }
 
     [Fact]
+    public void UndoPressedDuringAStepIsLeftOutAndTheStepIsKept()
+    {
+        Game game = Scenes.Play("linked", "######\n#P...#\n######");
+        game.Run("right");
+
+        Game.HoldOneFrame(held => Input.SetAxis("Horizontal", held ? 1 : 0));
+        Game.HoldOneFrame(held => Input.SetButton("Undo", held));
+        Assert.Equal("######\n#..P.#\n######", game.Run("wait 0").Grid());
+        Assert.Equal("######\n#.P..#\n######", game.Run("undo").Grid());
+    }
+
+    [Fact]
     public void UndoInALinkedLevelPutsTheLightsAndHiddenBoxesBackWithTheBoxes()
     {
         Game game = Scenes.Play("linked", "#######\n#.....#\n#.B.B.#\n#..B..#\n#..P..#\n#H....#\n#######",

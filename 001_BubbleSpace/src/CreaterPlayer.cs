@@ -95,6 +95,7 @@ public class CreaterPlayer : MonoBehaviour
 
         if (canMove)
         {
+            GameManager.isPlayerMoving = true;
             float elapsedTime = 0;
 
             origPos = transform.position;
@@ -109,7 +110,7 @@ public class CreaterPlayer : MonoBehaviour
                 yield return null;
             }
             transform.position = targetPos;
-            isMoving = false;
+            isMoving = GameManager.isPlayerMoving = false;
 
             // One state is pushed per completed step, which is what a single undo pops.
             GameManager.SaveGameState();

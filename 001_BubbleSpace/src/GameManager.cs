@@ -21,6 +21,9 @@ public class GameManager : MonoBehaviour
     public static SavedElement[] ElementsToSaveOnScene;
 
     private bool isUndo = false;
+    // Set by the player from the start of a step until its state is saved; undo and restart wait
+    // for it.
+    public static bool isPlayerMoving = false;
 
 
     void Awake()
@@ -33,6 +36,7 @@ public class GameManager : MonoBehaviour
         // restart point.
         savedStates = new Stack<GameState>();
         restartStates = null;
+        isPlayerMoving = false;
         // The initial state is the bottom of the undo stack, and UndoMove never pops it.
         SaveGameState();
     }
@@ -42,13 +46,13 @@ public class GameManager : MonoBehaviour
     void Update()
     {
        // GetButton plus the isUndo latch repeats undo every 0.2 s while the key is held.
-       if(Input.GetButton("Undo") && !isUndo)
+       if(Input.GetButton("Undo") && !isUndo && !isPlayerMoving)
         {
             isUndo = true;
             UndoMove();
             StartCoroutine(ButtonList.Count > 0 ? DetectAllButtons3Times() : UndoDely());
         }
-        if (Input.GetButtonDown("Restart"))
+        if (Input.GetButtonDown("Restart") && !isPlayerMoving)
         {
             Restart();
             // The restart is pushed as a new state, so it can itself be undone.

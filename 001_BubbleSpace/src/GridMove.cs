@@ -65,7 +65,7 @@ public class GridMove : MonoBehaviour
 
         if (canMove)
         {
-            isMoving = true;
+            isMoving = GameManager.isPlayerMoving = true;
             float elapsedTime = 0f;
             origPos = transform.position;
             targetPos = origPos + direction;
@@ -79,7 +79,7 @@ public class GridMove : MonoBehaviour
                 yield return null;
             }
             transform.position = targetPos;
-            isMoving = false;
+            isMoving = GameManager.isPlayerMoving = false;
 
             // The order holds: save the state first, then check the restart point, then clear box
             // flags before the button and light pass reads them.

@@ -64,6 +64,7 @@ public class StrongManGridMove : MonoBehaviour
 
         if (canMove)
         {
+            GameManager.isPlayerMoving = true;
             float elapsedTime = 0f;
             origPos = transform.position;
             targetPos = origPos + direction;
@@ -75,7 +76,7 @@ public class StrongManGridMove : MonoBehaviour
                 yield return null;
             }
             transform.position = targetPos;
-            isMoving = false;
+            isMoving = GameManager.isPlayerMoving = false;
 
             GameManager.SaveGameState();
             DetectRestartPoint();

@@ -78,6 +78,7 @@ namespace BubbleSpace
             MoveDetect(direction);
             if (canMove)
             {
+                GameManager.isPlayerMoving = true;
                 float elapsedTime = 0;
                 origPos = transform.position;
                 targetPos = origPos + direction;
@@ -103,7 +104,7 @@ namespace BubbleSpace
 
                 // Short cooldown: with TimeToMove 0.2 the next step can start 0.06 s later.
                 yield return new WaitForSeconds(TimeToMove * 0.3f);
-                isMoving = false;
+                isMoving = GameManager.isPlayerMoving = false;
             }
             else
             {
