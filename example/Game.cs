@@ -41,7 +41,7 @@ public class Game
             title.rectTrans = Shown(title.gameObject, new Vector2(0, 100));
             title.randomRange = 10;
             SY_RandomShake_Script start = new GameObject("Start").AddComponent<SY_RandomShake_Script>();
-            start.uiElement = Shown(start.gameObject, new Vector2(0, 0));
+            start.uiElement = Shown(start.gameObject, new Vector2(0, -100));
             start.randomRange = 5;
             Clickable(start.gameObject, menu.EnterNextScene);
         }

@@ -79,8 +79,8 @@ public class MenuTests
 
         Assert.NotEqual(new Vector2(0, 100).ToString(), title.anchoredPosition.ToString());
         Assert.InRange(Vector2.Distance(title.anchoredPosition, new Vector2(0, 100)), 0, 10 * MathF.Sqrt(2));
-        Assert.Equal(start.anchoredPosition.x, start.anchoredPosition.y, 4);
-        Assert.InRange(start.anchoredPosition.x, 0.51f, 5.5f);
+        Assert.Equal(start.anchoredPosition.x, start.anchoredPosition.y + 100, 4);
+        Assert.InRange(start.anchoredPosition.x, 0, 5);
     }
 
     [Fact]

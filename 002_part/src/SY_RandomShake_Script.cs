@@ -25,7 +25,7 @@ public class SY_RandomShake_Script : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        originalPose = uiElement.pivot;
+        originalPose = uiElement.anchoredPosition;
     }
 
     // Update is called once per frame
