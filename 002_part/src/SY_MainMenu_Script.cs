@@ -19,7 +19,7 @@ public class SY_MainMenu_Script : MonoBehaviour
     /// </summary>
     public void EnterNextScene()
     {
-        if (nextScene != null)
+        if (!string.IsNullOrEmpty(nextScene))
         {
             FadePageBlackOut();
             StartCoroutine(LoadSceneAfterDelay());
