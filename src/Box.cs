@@ -16,7 +16,7 @@ public class Box : MonoBehaviour
 
     [HideInInspector] public bool isVisited = false;
     [HideInInspector] public bool isAdded = false;
-    private Vector3[] bfsDirection = new[] { Vector3.up, Vector3.right, Vector3.down, Vector3.left };
+    private Vector3[] dfsDirections = new[] { Vector3.up, Vector3.right, Vector3.down, Vector3.left };
 
     Vector3 origPos;
     Vector3 targetPos;
@@ -80,11 +80,11 @@ public class Box : MonoBehaviour
         {
             BoxLockedWith.StopBoxDetect(curDirection);
         }
-        RaycastHit2D boxFacingWall = Physics2D.Raycast((Vector2)(transform.position - curDirection), curDirection, 0.1f, LayerMask.GetMask("Box"));
-        if (boxFacingWall.collider != null && boxFacingWall.collider.GetComponent<Box>().CanMove)
+        RaycastHit2D boxBehind = Physics2D.Raycast((Vector2)(transform.position - curDirection), curDirection, 0.1f, LayerMask.GetMask("Box"));
+        if (boxBehind.collider != null && boxBehind.collider.GetComponent<Box>().CanMove)
         {
-            boxFacingWall.collider.GetComponent<Box>().CanMove = false;
-            boxFacingWall.collider.GetComponent<Box>().StopBoxDetect(curDirection);
+            boxBehind.collider.GetComponent<Box>().CanMove = false;
+            boxBehind.collider.GetComponent<Box>().StopBoxDetect(curDirection);
         }
         return;
     }
@@ -105,9 +105,9 @@ public class Box : MonoBehaviour
         {
             BoxesWantToMove.Add(this.gameObject.GetComponent<Box>());
         }
-        foreach (Vector3 dirction in bfsDirection)
+        foreach (Vector3 direction in dfsDirections)
         {
-            RaycastHit2D hit = Physics2D.Raycast((Vector2)(transform.position + dirction), dirction, 0.1f, LayerMask.GetMask("Box"));
+            RaycastHit2D hit = Physics2D.Raycast((Vector2)(transform.position + direction), direction, 0.1f, LayerMask.GetMask("Box"));
             if (hit.collider != null)
             {
                 if (hit.collider.gameObject.GetComponent<Box>().isVisited == false && hit.collider.gameObject.GetComponent<Box>().CanMove == true)
@@ -131,15 +131,15 @@ public class Box : MonoBehaviour
     IEnumerator MoveBox(Vector3 direction, float timeToMove)
     {
         isBoxMoving = true;
-        float elapsetTime = 0;
+        float elapsedTime = 0;
 
         origPos = transform.position;
         targetPos = origPos + direction;
 
-        while (elapsetTime < timeToMove)
+        while (elapsedTime < timeToMove)
         {
-            transform.position = Vector3.Lerp(origPos, targetPos, (elapsetTime / timeToMove));
-            elapsetTime += Time.deltaTime;
+            transform.position = Vector3.Lerp(origPos, targetPos, (elapsedTime / timeToMove));
+            elapsedTime += Time.deltaTime;
             yield return null;
         }
         transform.position = targetPos;
@@ -159,9 +159,9 @@ public class Box : MonoBehaviour
         {
             isConnect = true;
         }
-        foreach (Vector3 dirction in bfsDirection)
+        foreach (Vector3 direction in dfsDirections)
         {
-            RaycastHit2D hit = Physics2D.Raycast((Vector2)(transform.position + dirction), dirction, 0.1f, LayerMask.GetMask("Box"));
+            RaycastHit2D hit = Physics2D.Raycast((Vector2)(transform.position + direction), direction, 0.1f, LayerMask.GetMask("Box"));
             if (hit.collider != null)
             {
                 if (hit.collider.gameObject.GetComponent<Box>().isVisited == false && hit.collider.gameObject.GetComponent<Box>().CanMove == true)

@@ -14,15 +14,15 @@ public class Button : MonoBehaviour
     public int NumToEnergize;
     public void DetectBoxes()
     {
-        RaycastHit2D hitPostive = Physics2D.Raycast(PositiveButton.transform.position, Vector3.up, 0.1f, LayerMask.GetMask("Box"));
-        RaycastHit2D hitNegetive = Physics2D.Raycast(NegetiveButton.transform.position, Vector3.up, 0.1f, LayerMask.GetMask("Box"));
-        if (hitPostive.collider != null && hitNegetive.collider != null)
+        RaycastHit2D hitPositive = Physics2D.Raycast(PositiveButton.transform.position, Vector3.up, 0.1f, LayerMask.GetMask("Box"));
+        RaycastHit2D hitNegative = Physics2D.Raycast(NegetiveButton.transform.position, Vector3.up, 0.1f, LayerMask.GetMask("Box"));
+        if (hitPositive.collider != null && hitNegative.collider != null)
         {
             bool isTwoBoxesConnected = false;
             List<Box> connectedBoxes;
             // The search starts from the box on the positive plate and sets the ref flag only if
             // it reaches the box on the negative plate.
-            connectedBoxes = hitPostive.collider.gameObject.GetComponent<Box>().ButtonBoxDFS(hitNegetive.collider.gameObject, ref isTwoBoxesConnected);
+            connectedBoxes = hitPositive.collider.gameObject.GetComponent<Box>().ButtonBoxDFS(hitNegative.collider.gameObject, ref isTwoBoxesConnected);
             if (isTwoBoxesConnected)
             {
                 foreach (Box box in connectedBoxes)

@@ -21,7 +21,7 @@ public class CreaterBox : MonoBehaviour
 
     private Vector3 origPos, targetPos;
 
-    private Vector3[] bfsDirection = { Vector3.up, Vector3.right, Vector3.down, Vector3.left };
+    private Vector3[] dfsDirections = { Vector3.up, Vector3.right, Vector3.down, Vector3.left };
 
     private SpriteRenderer boxSprite;
     private List<CreaterBox> boxesMoveWith;
@@ -105,9 +105,9 @@ public class CreaterBox : MonoBehaviour
         {
             if (hit.collider.tag == "Box")
             {
-                List<CreaterBox> boxes1 = hit.collider.gameObject.GetComponent<CreaterBox>().MovableBoxDFS();
-                List<CreaterBox> boxes2 = new List<CreaterBox>();
-                foreach (var item in boxes1)
+                List<CreaterBox> ridingBoxes = hit.collider.gameObject.GetComponent<CreaterBox>().MovableBoxDFS();
+                List<CreaterBox> otherPlatformBoxes = new List<CreaterBox>();
+                foreach (var item in ridingBoxes)
                 {
 
                     // Any box of the riding group that is over underground, or would move into a
@@ -124,14 +124,14 @@ public class CreaterBox : MonoBehaviour
                         // gathered twice and stops the recursion from looping between platforms.
                         if (boxInSea.collider != null && !boxInSea.collider.gameObject.GetComponent<CreaterBox>().isVisited)
                         {
-                            boxes2.AddRange(boxInSea.collider.gameObject.GetComponent<CreaterBox>().MoveInSeaDetect(curDirection));
+                            otherPlatformBoxes.AddRange(boxInSea.collider.gameObject.GetComponent<CreaterBox>().MoveInSeaDetect(curDirection));
                         }
                     }
                 }
                 // Found boxes are appended only when the whole group can move, so on a blocked
                 // result movableBoxes is left as it was.
-                movableBoxes.AddRange(boxes1);
-                movableBoxes.AddRange(boxes2);
+                movableBoxes.AddRange(ridingBoxes);
+                movableBoxes.AddRange(otherPlatformBoxes);
                 return false;
             }
             else
@@ -143,9 +143,9 @@ public class CreaterBox : MonoBehaviour
                 {
                     if (hit2.collider.tag == "Box")
                     {
-                        List<CreaterBox> boxes1 = hit2.collider.gameObject.GetComponent<CreaterBox>().MovableBoxDFS();
-                        List<CreaterBox> boxes2 = new List<CreaterBox>();
-                        foreach (var item in boxes1)
+                        List<CreaterBox> ridingBoxes = hit2.collider.gameObject.GetComponent<CreaterBox>().MovableBoxDFS();
+                        List<CreaterBox> otherPlatformBoxes = new List<CreaterBox>();
+                        foreach (var item in ridingBoxes)
                         {
                             if (Physics2D.Raycast(item.transform.position, Vector2.up, 0.1f, LayerMask.GetMask("Underground")) || Physics2D.Raycast(item.transform.position + curDirection, curDirection, 0.1f, LayerMask.GetMask("Wall")))
                             {
@@ -156,12 +156,12 @@ public class CreaterBox : MonoBehaviour
                                 RaycastHit2D boxInSea = Physics2D.Raycast(item.transform.position, Vector2.up, 0.1f, LayerMask.GetMask("BoxInSea"));
                                 if (boxInSea.collider != null && !boxInSea.collider.gameObject.GetComponent<CreaterBox>().isVisited)
                                 {
-                                    boxes2.AddRange(boxInSea.collider.gameObject.GetComponent<CreaterBox>().MoveInSeaDetect(curDirection));
+                                    otherPlatformBoxes.AddRange(boxInSea.collider.gameObject.GetComponent<CreaterBox>().MoveInSeaDetect(curDirection));
                                 }
                             }
                         }
-                        movableBoxes.AddRange(boxes1);
-                        movableBoxes.AddRange(boxes2);
+                        movableBoxes.AddRange(ridingBoxes);
+                        movableBoxes.AddRange(otherPlatformBoxes);
                         return false;
                     }
                     else
@@ -210,7 +210,7 @@ public class CreaterBox : MonoBehaviour
             {
                 boxes.Add(gameObject.GetComponent<CreaterBox>());
             }
-            foreach (var direction in bfsDirection)
+            foreach (var direction in dfsDirections)
             {
                 // Casts from the centre of the neighbouring cell, so the box's own collider is
                 // never hit.
@@ -230,23 +230,23 @@ public class CreaterBox : MonoBehaviour
     /// </summary>
     public List<CreaterBox> MoveInSeaDetect(Vector3 curDirection)
     {
-        List<CreaterBox> boxes1 = GetComponent<CreaterBox>().MovableBoxInSeaDFS();
-        List<CreaterBox> boxes2 = new List<CreaterBox>();
+        List<CreaterBox> platformBoxes = GetComponent<CreaterBox>().MovableBoxInSeaDFS();
+        List<CreaterBox> carriedBoxes = new List<CreaterBox>();
         
-        foreach(var item in boxes1)
+        foreach(var item in platformBoxes)
         {
             if(item.DetectWallInSea(curDirection))
             {
                 // One member against a wall or underground stops the whole platform.
                 return new List<CreaterBox>();
             }
-            if (item.DetectOnBoxInSea(curDirection, ref boxes2))
+            if (item.DetectOnBoxInSea(curDirection, ref carriedBoxes))
             {
                 return new List<CreaterBox>();
             }
         }
-        boxes1.AddRange(boxes2);
-        return boxes1;
+        platformBoxes.AddRange(carriedBoxes);
+        return platformBoxes;
     }
     
     /// <summary>
@@ -260,7 +260,7 @@ public class CreaterBox : MonoBehaviour
         {
             isVisited = true;
             boxes.Add(gameObject.GetComponent<CreaterBox>());
-            foreach (var direction in bfsDirection)
+            foreach (var direction in dfsDirections)
             {
                 RaycastHit2D hit = Physics2D.Raycast((Vector2)(transform.position + direction), direction, 0.1f, LayerMask.GetMask("BoxInSea"));
                 if (hit.collider != null && !hit.collider.gameObject.GetComponent<CreaterBox>().isVisited)
@@ -382,7 +382,7 @@ public class CreaterBox : MonoBehaviour
         {
             isConnect = true;
         }
-        foreach (var direction in bfsDirection)
+        foreach (var direction in dfsDirections)
         {
             RaycastHit2D hit = Physics2D.Raycast((Vector2)(transform.position + direction), direction, 0.1f, LayerMask.GetMask("Box"));
             if (hit.collider != null && !hit.collider.gameObject.GetComponent<CreaterBox>().isVisited && hit.collider.gameObject.GetComponent<CreaterBox>().CanMove)
@@ -439,7 +439,7 @@ public class CreaterBox : MonoBehaviour
             {
                 return false;
             }
-            foreach (var direction in bfsDirection)
+            foreach (var direction in dfsDirections)
             {
                 bool result = true;
                 RaycastHit2D hit = Physics2D.Raycast((Vector2)(transform.position + direction), direction, 0.1f, LayerMask.GetMask("Box"));
@@ -464,9 +464,9 @@ public class CreaterBox : MonoBehaviour
             // casts find the box by that layer and the tag is read as "BoxInSea".
             gameObject.layer = 12;
             gameObject.tag = "BoxInSea";
-            Color alpha = boxSprite.color;
-            alpha.a = 0.5f;
-            boxSprite.color = alpha;
+            Color color = boxSprite.color;
+            color.a = 0.5f;
+            boxSprite.color = color;
             // Half transparent and drawn behind, so the sunk box reads as lying in the water.
             boxSprite.sortingOrder = -5;
         }
@@ -476,9 +476,9 @@ public class CreaterBox : MonoBehaviour
             // searches find the box again.
             gameObject.layer = 7;
             gameObject.tag = "Box";
-            Color alpha = boxSprite.color;
-            alpha.a = 1f;
-            boxSprite.color = alpha;
+            Color color = boxSprite.color;
+            color.a = 1f;
+            boxSprite.color = color;
             boxSprite.sortingOrder = 0;
         }
     }

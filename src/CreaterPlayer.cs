@@ -181,8 +181,8 @@ public class CreaterPlayer : MonoBehaviour
                 var thirdDetect = Physics2D.Raycast(transform.position + direction, direction, 0.1f, LayerMask.GetMask("Box"));
                 if (thirdDetect.collider != null)
                 {
-                    var forthDetect = Physics2D.Raycast(transform.position + direction, direction, 0.1f, LayerMask.GetMask("BoxInSea"));
-                    if (forthDetect.collider != null)
+                    var fourthDetect = Physics2D.Raycast(transform.position + direction, direction, 0.1f, LayerMask.GetMask("BoxInSea"));
+                    if (fourthDetect.collider != null)
                     {
                         GameManager.ResetAllCreaterBoxes();
                         List<CreaterBox> boxesWantToMove = thirdDetect.collider.gameObject.GetComponent<CreaterBox>().MovableBoxDFS();

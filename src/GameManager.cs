@@ -16,7 +16,7 @@ public class GameManager : MonoBehaviour
     public static List<GameObject> HiddenBoxesList;
 
     [SerializeField] public static Stack<GameState> savedStates = new Stack<GameState>();
-    public static GameState restartStates;
+    public static GameState restartState;
 
     public static SavedElement[] ElementsToSaveOnScene;
 
@@ -35,7 +35,7 @@ public class GameManager : MonoBehaviour
         // Each level starts its own undo stack, and has no restart state until its player stands on a
         // restart point.
         savedStates = new Stack<GameState>();
-        restartStates = null;
+        restartState = null;
         isPlayerMoving = false;
         // The initial state is the bottom of the undo stack, and UndoMove never pops it.
         SaveGameState();
@@ -50,14 +50,14 @@ public class GameManager : MonoBehaviour
         {
             isUndo = true;
             UndoMove();
-            StartCoroutine(ButtonList.Count > 0 ? DetectAllButtons3Times() : UndoDely());
+            StartCoroutine(ButtonList.Count > 0 ? DetectAllButtonsAndUndoDelay() : UndoDelay());
         }
         if (Input.GetButtonDown("Restart") && !isPlayerMoving)
         {
             Restart();
             // The restart is pushed as a new state, so it can itself be undone.
             SaveGameState();
-            StartCoroutine(ButtonList.Count > 0 ? DetectAllButtons3Times() : UndoDely());
+            StartCoroutine(ButtonList.Count > 0 ? DetectAllButtonsAndUndoDelay() : UndoDelay());
         }
     }
 
@@ -95,13 +95,13 @@ public class GameManager : MonoBehaviour
         return false;
     }
 
-    IEnumerator UndoDely()
+    IEnumerator UndoDelay()
     {
         yield return new WaitForSeconds(0.2f);
         isUndo = false;
     }
 
-    IEnumerator DetectAllButtons3Times()
+    IEnumerator DetectAllButtonsAndUndoDelay()
     {
         yield return new WaitForFixedUpdate();
         ResetAllBoxes();
@@ -118,7 +118,7 @@ public class GameManager : MonoBehaviour
 
     public static void SaveRestartState()
     {
-        restartStates = GameState.GetCurrentState();
+        restartState = GameState.GetCurrentState();
     }
 
     public static void UndoMove()
@@ -137,12 +137,12 @@ public class GameManager : MonoBehaviour
 
     public static void Restart()
     {
-        if(restartStates == null)
+        if(restartState == null)
         {
             Debug.Log("cant restart");
             return;
         }
-        restartStates.LoadGameState();
+        restartState.LoadGameState();
     }
 
     public static void ResetAllBoxes()

@@ -50,7 +50,7 @@ public class StrongManBox : MonoBehaviour
 
     }
 
-    Vector3[] bfsDirection = {Vector3.up, Vector3.right, Vector3.down, Vector3.left};
+    Vector3[] dfsDirections = {Vector3.up, Vector3.right, Vector3.down, Vector3.left};
     /// <summary>
     /// Collects into movableBoxes the boxes this push moves; the return says whether the chain may
     /// move, and canThisBoxMove says whether this box itself is free.
@@ -175,12 +175,12 @@ public class StrongManBox : MonoBehaviour
                 {
                     // This box is added only after the box ahead has agreed to move, so the front
                     // box sits earliest in the list.
-                    bool isBoxMoving = hit.collider.gameObject.GetComponent<StrongManBox>().MovableBoxesInSeaDetect(curDirection, ref movableBoxes);
-                    if (isBoxMoving)
+                    bool canBoxAheadMove = hit.collider.gameObject.GetComponent<StrongManBox>().MovableBoxesInSeaDetect(curDirection, ref movableBoxes);
+                    if (canBoxAheadMove)
                     {
                         movableBoxes.Add(this.gameObject.GetComponent<StrongManBox>());
                     }
-                    return isBoxMoving;
+                    return canBoxAheadMove;
                 }
                 return false;
             }

@@ -29,8 +29,8 @@ public class BubbleBox : BubbleBoxBase
         // blocked, this box stays too. The partner's canMove result is thrown away.
         if (IsLocked)
         {
-            bool b = true;
-            allBoxes.AddRange(BoxLockedWith.MoveDetect(curDirection, ref b));
+            bool partnerCanMove = true;
+            allBoxes.AddRange(BoxLockedWith.MoveDetect(curDirection, ref partnerCanMove));
             if (allBoxes.Count == 0) return allBoxes;
         }
 
@@ -88,7 +88,7 @@ public class BubbleBox : BubbleBoxBase
     }
     public void BoxMoveByForce()
     {
-        bool b = true;
+        bool canMove = true;
         Vector3 dir;
         List<BubbleBoxBase> allBoxes = new List<BubbleBoxBase>();
 
@@ -96,30 +96,30 @@ public class BubbleBox : BubbleBoxBase
         // Otherwise x is preferred, and y is tried even when it is blocked.
         if (forceDirection.y != 0 && forceDirection.x != 0)//两个轴向都有力
         {
-            bool a = ForwardDetect(new Vector3(forceDirection.x, 0, 0));
-            bool b1 = ForwardDetect(new Vector3(0, forceDirection.y, 0));
-            if (a && b1)
+            bool canMoveX = ForwardDetect(new Vector3(forceDirection.x, 0, 0));
+            bool canMoveY = ForwardDetect(new Vector3(0, forceDirection.y, 0));
+            if (canMoveX && canMoveY)
             {
-                allBoxes.AddRange(MoveDetect(forceDirection, ref b));
+                allBoxes.AddRange(MoveDetect(forceDirection, ref canMove));
                 dir = forceDirection;
             }
             else
             {
-                if (a)
+                if (canMoveX)
                 {
-                    allBoxes.AddRange(MoveDetect(new Vector3(forceDirection.x, 0, 0), ref b));
+                    allBoxes.AddRange(MoveDetect(new Vector3(forceDirection.x, 0, 0), ref canMove));
                     dir = new Vector3(forceDirection.x, 0, 0);
                 }
                 else
                 {
-                    allBoxes.AddRange(MoveDetect(new Vector3(0, forceDirection.y, 0), ref b));
+                    allBoxes.AddRange(MoveDetect(new Vector3(0, forceDirection.y, 0), ref canMove));
                     dir = new Vector3(0, forceDirection.y, 0);
                 }
             }
         }
         else
         {
-            allBoxes.AddRange(MoveDetect(forceDirection, ref b));
+            allBoxes.AddRange(MoveDetect(forceDirection, ref canMove));
             dir = forceDirection;
         }
         // Only returned boxes get their force cleared, so a blocked box keeps its force.
@@ -141,10 +141,10 @@ public class BubbleBox : BubbleBoxBase
         {
             isInEmpty = true;
             FallFeedback.PlayFeedbacks();
-            StartCoroutine(DelyFall());
+            StartCoroutine(DelayFall());
         }
     }
-    IEnumerator DelyFall()
+    IEnumerator DelayFall()
     {
         // The delay lets the fall feedback play before the box disappears.
         yield return new WaitForSeconds(0.2f);

@@ -121,7 +121,7 @@ namespace BubbleSpace
             }
         }
 
-        private Vector3[] explosinDirection = { Vector3.up, Vector3.right, Vector3.down, Vector3.left};
+        private Vector3[] explosionDirections = { Vector3.up, Vector3.right, Vector3.down, Vector3.left};
         /// <summary>
         /// Bursts only if a box or spike shares this tile or IsExplosion was set. Neighbouring
         /// boxes are flung away from this bubble. Neighbouring bubbles burst 0.2 s later, which
@@ -134,7 +134,7 @@ namespace BubbleSpace
                 IsExploding = true;
                 IsExploded = true;
                 RaycastHit2D hit;
-                foreach (Vector3 direction in explosinDirection)
+                foreach (Vector3 direction in explosionDirections)
                 {
                     hit = Physics2D.Raycast(transform.position + direction, direction, 0.1f, LayerMask.GetMask("Box", "Bubble"));
                     if (hit.collider != null)
@@ -142,33 +142,33 @@ namespace BubbleSpace
                         if (hit.collider.tag == "Box")
                         {
                             hit.collider.gameObject.GetComponent<BubbleBox>().AddForce(direction, ExplosionTimeToMove);
-                            // DelyExplosionBox raises isForceMoving at once. A second bubble
+                            // DelayExplosionBox raises isForceMoving at once. A second bubble
                             // bursting beside the same box within 0.2 s therefore only calls
                             // AddForce and does not start a second move.
                             if (!hit.collider.gameObject.GetComponent<BubbleBox>().isForceMoving)
                             {
-                                StartCoroutine(DelyExplosionBox(hit.collider.gameObject.GetComponent<BubbleBox>()));
+                                StartCoroutine(DelayExplosionBox(hit.collider.gameObject.GetComponent<BubbleBox>()));
                             }
 
                         }
                         else
                         {
-                            StartCoroutine(DelyExplosionBubble(hit.collider.gameObject.GetComponent<BubbleBubble>()));
+                            StartCoroutine(DelayExplosionBubble(hit.collider.gameObject.GetComponent<BubbleBubble>()));
                         }
                     }
                 }
-                StartCoroutine(DelySetActive());
+                StartCoroutine(DelaySetActive());
             }
         }
 
-        IEnumerator DelyExplosionBox(BubbleBox box)
+        IEnumerator DelayExplosionBox(BubbleBox box)
         {
             box.isForceMoving = true;
             yield return new WaitForSeconds(0.2f);
             box.BoxMoveByForce();
             box.isForceMoving = false;
         }
-        IEnumerator DelyExplosionBubble(BubbleBubble bubble)
+        IEnumerator DelayExplosionBubble(BubbleBubble bubble)
         {
             yield return new WaitForSeconds(0.2f);
             bubble.IsExplosion = true;
@@ -185,7 +185,7 @@ namespace BubbleSpace
         /// SetActive(false) must stay longer than the 0.2 s delays above, or flung boxes and
         /// chained bubbles would never fire.
         /// </summary>
-        IEnumerator DelySetActive()
+        IEnumerator DelaySetActive()
         {
             PlaySounds();
             yield return new WaitForSeconds(0.1f);

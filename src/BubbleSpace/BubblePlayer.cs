@@ -191,15 +191,15 @@ namespace BubbleSpace
                 }
                 else if (hit.collider.tag == "Box")
                 {
-                    // An empty list from BubbleBox.MoveDetect means the push is blocked. If temp
-                    // comes back true in that case, the move feedback plays as well.
-                    bool temp = false;
-                    var backlist = hit.collider.gameObject.GetComponent<BubbleBox>().MoveDetect(direction,ref temp);
+                    // An empty list from BubbleBox.MoveDetect means the push is blocked. If
+                    // boxCanMove comes back true in that case, the move feedback plays as well.
+                    bool boxCanMove = false;
+                    var backlist = hit.collider.gameObject.GetComponent<BubbleBox>().MoveDetect(direction,ref boxCanMove);
                     if (backlist.Count == 0)
                     {
                         canMove = false;
                         PlayFeedback(direction);
-                        if (temp)
+                        if (boxCanMove)
                         {
                             Debug.Log(gameObject.name + "播放位移动画");
                             PlayMoveFeedback(direction);
@@ -221,11 +221,11 @@ namespace BubbleSpace
                 else
                 {
                     // Starts true because BubbleBubble.MoveDetect only ever clears it.
-                    bool temp = true;
-                    var backlist = hit.collider.gameObject.GetComponent<BubbleBubble>().MoveDetect(direction, ref temp);
+                    bool bubblesCanMove = true;
+                    var backlist = hit.collider.gameObject.GetComponent<BubbleBubble>().MoveDetect(direction, ref bubblesCanMove);
                     // Blocked bubble row: each bubble plays its squash feedback and the player
                     // stays put.
-                    if (!temp)
+                    if (!bubblesCanMove)
                     {
                         foreach(var box in backlist)
                         {
@@ -235,7 +235,7 @@ namespace BubbleSpace
                         Debug.Log(gameObject.name + "播放位移动画");
                         PlayFeedback(direction);
                         PlayMoveFeedback(direction);
-                        canMove = temp;
+                        canMove = bubblesCanMove;
                         return;
                     }
                     else
