@@ -29,7 +29,7 @@ public class Box : MonoBehaviour
     public bool MoveDetect(Vector3 curDirection)
     {
         // Probes 1.25 units ahead with a 0.1 square, which lands inside the next cell.
-        Collider2D[] BoxOrWallCol = Physics2D.OverlapBoxAll((Vector2)(transform.position + curDirection * 1.25f), new Vector2(0.1f, 0.1f), 0, LayerMask.GetMask("Box", "Wall"));
+        Collider2D[] BoxOrWallCol = Physics2D.OverlapBoxAll(transform.position + curDirection * 1.25f, new Vector2(0.1f, 0.1f), 0, LayerMask.GetMask("Box", "Wall"));
         if (BoxOrWallCol.Length > 0)
         {
             foreach (Collider2D InfluencedBox_Col in BoxOrWallCol)
@@ -59,7 +59,7 @@ public class Box : MonoBehaviour
 
     public bool DetectWall(Vector3 curDirection)
     {
-        if (Physics2D.Raycast((Vector2)(transform.position + curDirection), curDirection, 0.1f, LayerMask.GetMask("Wall")).collider != null)
+        if (Physics2D.Raycast(transform.position + curDirection, curDirection, 0.1f, LayerMask.GetMask("Wall")).collider != null)
         {
             return true;
         }
@@ -80,7 +80,7 @@ public class Box : MonoBehaviour
         {
             BoxLockedWith.StopBoxDetect(curDirection);
         }
-        RaycastHit2D boxBehind = Physics2D.Raycast((Vector2)(transform.position - curDirection), curDirection, 0.1f, LayerMask.GetMask("Box"));
+        RaycastHit2D boxBehind = Physics2D.Raycast(transform.position - curDirection, curDirection, 0.1f, LayerMask.GetMask("Box"));
         if (boxBehind.collider != null && boxBehind.collider.GetComponent<Box>().CanMove)
         {
             boxBehind.collider.GetComponent<Box>().CanMove = false;
@@ -103,11 +103,11 @@ public class Box : MonoBehaviour
         List<Box> BoxesWantToMove = new List<Box>();
         if (CanMove)
         {
-            BoxesWantToMove.Add(this.gameObject.GetComponent<Box>());
+            BoxesWantToMove.Add(this);
         }
         foreach (Vector3 direction in dfsDirections)
         {
-            RaycastHit2D hit = Physics2D.Raycast((Vector2)(transform.position + direction), direction, 0.1f, LayerMask.GetMask("Box"));
+            RaycastHit2D hit = Physics2D.Raycast(transform.position + direction, direction, 0.1f, LayerMask.GetMask("Box"));
             if (hit.collider != null)
             {
                 if (hit.collider.gameObject.GetComponent<Box>().isVisited == false && hit.collider.gameObject.GetComponent<Box>().CanMove == true)
@@ -154,14 +154,14 @@ public class Box : MonoBehaviour
     {
         isVisited = true;
         List<Box> BoxesWantToMove = new List<Box>();
-        BoxesWantToMove.Add(this.gameObject.GetComponent<Box>());
+        BoxesWantToMove.Add(this);
         if (this.gameObject.name == anotherBox.name)
         {
             isConnect = true;
         }
         foreach (Vector3 direction in dfsDirections)
         {
-            RaycastHit2D hit = Physics2D.Raycast((Vector2)(transform.position + direction), direction, 0.1f, LayerMask.GetMask("Box"));
+            RaycastHit2D hit = Physics2D.Raycast(transform.position + direction, direction, 0.1f, LayerMask.GetMask("Box"));
             if (hit.collider != null)
             {
                 if (hit.collider.gameObject.GetComponent<Box>().isVisited == false && hit.collider.gameObject.GetComponent<Box>().CanMove == true)

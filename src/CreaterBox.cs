@@ -40,7 +40,7 @@ public class CreaterBox : MonoBehaviour
         // Probes a small square 1.25 units ahead, past the edge of this box, so it sees the next
         // cell's box or wall and not itself. It returns false when a wall, or a box that cannot
         // move, is ahead, and CanMove carries the same result up the chain.
-        Collider2D[] hitTable = Physics2D.OverlapBoxAll((Vector2)(transform.position + curDirection * 1.25f), new Vector2(0.1f,0.1f), 0, LayerMask.GetMask("Box", "Wall"));
+        Collider2D[] hitTable = Physics2D.OverlapBoxAll(transform.position + curDirection * 1.25f, new Vector2(0.1f,0.1f), 0, LayerMask.GetMask("Box", "Wall"));
         if (hitTable.Length > 0)
         {
             foreach (Collider2D hitted in hitTable)
@@ -71,7 +71,7 @@ public class CreaterBox : MonoBehaviour
     public bool DetectWall(Vector3 curDirection)
     {
         //throw raycast to front of box
-        RaycastHit2D hit = Physics2D.Raycast((Vector2)(transform.position + curDirection), curDirection, 0.1f, LayerMask.GetMask("Wall"));
+        RaycastHit2D hit = Physics2D.Raycast(transform.position + curDirection, curDirection, 0.1f, LayerMask.GetMask("Wall"));
         //if there hit something then change bool to true
         if (hit.collider != null)
         {
@@ -85,7 +85,7 @@ public class CreaterBox : MonoBehaviour
     public bool DetectWallInSea(Vector3 curDirection)
     {
         //throw raycast to front of box
-        RaycastHit2D hit = Physics2D.Raycast((Vector2)(transform.position + curDirection), curDirection, 0.1f, LayerMask.GetMask("Wall", "Underground"));
+        RaycastHit2D hit = Physics2D.Raycast(transform.position + curDirection, curDirection, 0.1f, LayerMask.GetMask("Wall", "Underground"));
         //if there hit something then change bool to true
         if (hit.collider != null)
         {
@@ -138,7 +138,7 @@ public class CreaterBox : MonoBehaviour
             {
                 // The player stands on this box; the cell beyond the player decides whether the
                 // drift is blocked, by a wall, or carries a box group along.
-                RaycastHit2D hit2 = Physics2D.Raycast((Vector2)(hit.collider.transform.position + curDirection), curDirection, 0.1f, LayerMask.GetMask("Wall", "Box"));
+                RaycastHit2D hit2 = Physics2D.Raycast(hit.collider.transform.position + curDirection, curDirection, 0.1f, LayerMask.GetMask("Wall", "Box"));
                 if (hit2.collider != null)
                 {
                     if (hit2.collider.tag == "Box")
@@ -208,13 +208,13 @@ public class CreaterBox : MonoBehaviour
             isVisited = true;
             if (CanMove)
             {
-                boxes.Add(gameObject.GetComponent<CreaterBox>());
+                boxes.Add(this);
             }
             foreach (var direction in dfsDirections)
             {
                 // Casts from the centre of the neighbouring cell, so the box's own collider is
                 // never hit.
-                RaycastHit2D hit = Physics2D.Raycast((Vector2)(transform.position + direction), direction, 0.1f, LayerMask.GetMask("Box"));
+                RaycastHit2D hit = Physics2D.Raycast(transform.position + direction, direction, 0.1f, LayerMask.GetMask("Box"));
                 if (hit.collider != null && !hit.collider.gameObject.GetComponent<CreaterBox>().isVisited && hit.collider.gameObject.GetComponent<CreaterBox>().CanMove)
                 {
                     boxes.AddRange(hit.collider.gameObject.GetComponent<CreaterBox>().MovableBoxDFS());
@@ -230,7 +230,7 @@ public class CreaterBox : MonoBehaviour
     /// </summary>
     public List<CreaterBox> MoveInSeaDetect(Vector3 curDirection)
     {
-        List<CreaterBox> platformBoxes = GetComponent<CreaterBox>().MovableBoxInSeaDFS();
+        List<CreaterBox> platformBoxes = MovableBoxInSeaDFS();
         List<CreaterBox> carriedBoxes = new List<CreaterBox>();
         
         foreach(var item in platformBoxes)
@@ -259,10 +259,10 @@ public class CreaterBox : MonoBehaviour
         if (!isVisited)
         {
             isVisited = true;
-            boxes.Add(gameObject.GetComponent<CreaterBox>());
+            boxes.Add(this);
             foreach (var direction in dfsDirections)
             {
-                RaycastHit2D hit = Physics2D.Raycast((Vector2)(transform.position + direction), direction, 0.1f, LayerMask.GetMask("BoxInSea"));
+                RaycastHit2D hit = Physics2D.Raycast(transform.position + direction, direction, 0.1f, LayerMask.GetMask("BoxInSea"));
                 if (hit.collider != null && !hit.collider.gameObject.GetComponent<CreaterBox>().isVisited)
                 {
                     boxes.AddRange(hit.collider.gameObject.GetComponent<CreaterBox>().MovableBoxInSeaDFS());
@@ -309,9 +309,8 @@ public class CreaterBox : MonoBehaviour
         // Resets the visit flags before the search; without it, boxes from an earlier search stay
         // visited and are dropped from the platform.
         boxesMoveWith = new List<CreaterBox>();
-        List<CreaterBox> movedBoxes = new List<CreaterBox>();
         GameManager.ResetAllCreaterBoxes();
-        movedBoxes = MoveInSeaDetect(direction);
+        List<CreaterBox> movedBoxes = MoveInSeaDetect(direction);
         foreach (var item in movedBoxes)
         {
             // Other members are parented to this box so moving this transform carries them along.
@@ -377,14 +376,14 @@ public class CreaterBox : MonoBehaviour
         // turns true when anotherBox, matched by name, is part of the group.
         isVisited = true;
         List<CreaterBox> boxes = new List<CreaterBox>();
-        boxes.Add(gameObject.GetComponent<CreaterBox>());
+        boxes.Add(this);
         if(gameObject.name == anotherBox.name)
         {
             isConnect = true;
         }
         foreach (var direction in dfsDirections)
         {
-            RaycastHit2D hit = Physics2D.Raycast((Vector2)(transform.position + direction), direction, 0.1f, LayerMask.GetMask("Box"));
+            RaycastHit2D hit = Physics2D.Raycast(transform.position + direction, direction, 0.1f, LayerMask.GetMask("Box"));
             if (hit.collider != null && !hit.collider.gameObject.GetComponent<CreaterBox>().isVisited && hit.collider.gameObject.GetComponent<CreaterBox>().CanMove)
             {
                 boxes.AddRange(hit.collider.gameObject.GetComponent<CreaterBox>().ButtonBoxDFS(anotherBox, ref isConnect));
@@ -442,7 +441,7 @@ public class CreaterBox : MonoBehaviour
             foreach (var direction in dfsDirections)
             {
                 bool result = true;
-                RaycastHit2D hit = Physics2D.Raycast((Vector2)(transform.position + direction), direction, 0.1f, LayerMask.GetMask("Box"));
+                RaycastHit2D hit = Physics2D.Raycast(transform.position + direction, direction, 0.1f, LayerMask.GetMask("Box"));
                 if (hit.collider != null && !hit.collider.gameObject.GetComponent<CreaterBox>().isVisited)
                 {
                     result = hit.collider.gameObject.GetComponent<CreaterBox>().IsBoxInSeaDFS();

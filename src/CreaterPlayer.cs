@@ -301,7 +301,6 @@ public class CreaterPlayer : MonoBehaviour
                 if (secondDetect.collider != null)
                 {
                     GameManager.ResetAllCreaterBoxes();
-                    BoxesWantToMove = new List<CreaterBox>();
                     BoxesWantToMove = secondDetect.collider.gameObject.GetComponent<CreaterBox>().MovableBoxDFS();
                     foreach( var b in BoxesWantToMove)
                     {
@@ -383,7 +382,6 @@ public class CreaterPlayer : MonoBehaviour
             // Flags must be cleared before the traversal, or boxes left visited by an earlier push
             // would be skipped.
             GameManager.ResetAllCreaterBoxes();
-            BoxesWantToMove = new List<CreaterBox>();
             BoxesWantToMove = hit.collider.gameObject.GetComponent<CreaterBox>().MovableBoxDFS();
             IsInSeaDetectBoxes = BoxesWantToMove;
 
@@ -413,7 +411,6 @@ public class CreaterPlayer : MonoBehaviour
                 // Only visited is cleared, so the second traversal keeps the CanMove = false marks
                 // and leaves frozen boxes out.
                 GameManager.ResetAllVisitedCreaterBoxes(BoxesWantToMove);
-                BoxesCanMove = new List<CreaterBox>();
                 BoxesCanMove = hit.collider.gameObject.GetComponent<CreaterBox>().MovableBoxDFS(); 
 
                 BoxesCanMove.AddRange(DetectMovableBoxesInSea(BoxesCanMove, direction));

@@ -135,7 +135,6 @@ public class GridMove : MonoBehaviour
             // last push would be skipped or stay blocked.
             GameManager.ResetAllBoxes();
             ResetAllHiddenBoxes();
-            BoxesWantToMove = new List<Box>();
             BoxesWantToMove = hit.collider.gameObject.GetComponent<Box>().MovableBoxDFS();
 
             BoxesFacingWall = new List<Box>();
@@ -163,7 +162,6 @@ public class GridMove : MonoBehaviour
             // The first search left its boxes marked visited; without this reset the second search
             // would return nothing.
             GameManager.ResetAllVisitedBoxes(BoxesWantToMove);
-            BoxesCanMove = new List<Box>();
             BoxesCanMove = hit.collider.gameObject.GetComponent<Box>().MovableBoxDFS();
             foreach (Box box in BoxesCanMove)
             {

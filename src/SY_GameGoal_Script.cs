@@ -36,8 +36,6 @@ public class SY_GameGoal_Script : MonoBehaviour
             isPassed = false;
             winDisplay.SetActive(false);
         }
-
-        detectTrueCount = 0;
     }
 
     /// <summary>

@@ -17,7 +17,7 @@ public class SY_RandomShake_Script : MonoBehaviour
 
     {
         float t = UnityEngine.Random.Range(0, randomRange);
-        randomPos = new Vector3(t, t);
+        randomPos = new Vector2(t, t);
         outcomePos = originalPose + randomPos;
         uiElement.DOAnchorPos(outcomePos, 0.5f);
     }

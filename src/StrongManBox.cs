@@ -127,7 +127,7 @@ public class StrongManBox : MonoBehaviour
                     seaHit.collider.gameObject.GetComponent<StrongManBox>().MovableBoxesInSeaDetect(curDirection, ref movableBoxes);
                 }
                 canThisBoxMove = true;
-                movableBoxes.Add(this.gameObject.GetComponent<StrongManBox>());
+                movableBoxes.Add(this);
                 return true;
             }
         }
@@ -178,7 +178,7 @@ public class StrongManBox : MonoBehaviour
                     bool canBoxAheadMove = hit.collider.gameObject.GetComponent<StrongManBox>().MovableBoxesInSeaDetect(curDirection, ref movableBoxes);
                     if (canBoxAheadMove)
                     {
-                        movableBoxes.Add(this.gameObject.GetComponent<StrongManBox>());
+                        movableBoxes.Add(this);
                     }
                     return canBoxAheadMove;
                 }
@@ -186,7 +186,7 @@ public class StrongManBox : MonoBehaviour
             }
             else
             {
-                movableBoxes.Add(this.gameObject.GetComponent<StrongManBox>());
+                movableBoxes.Add(this);
                 return true;
             }
         }
@@ -251,7 +251,7 @@ public class StrongManBox : MonoBehaviour
             }
             else
             {
-                movableBoxes.Add(this.gameObject.GetComponent<StrongManBox>());
+                movableBoxes.Add(this);
                 return true;
             }
         }

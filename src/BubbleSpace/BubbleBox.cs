@@ -58,7 +58,7 @@ public class BubbleBox : BubbleBoxBase
                 return allBoxes;
             }
         }
-        allBoxes.Add(gameObject.GetComponent<BubbleBox>());
+        allBoxes.Add(this);
 
         return allBoxes;
     }

@@ -40,7 +40,7 @@ namespace BubbleSpace
                 {
 
                     canMove = false;
-                    front.Add(this.gameObject.GetComponent<BubbleBubble>());
+                    front.Add(this);
                     Debug.Log(gameObject.name + "播放假挤压动画");
                     if(curDirection==Vector3.up|| curDirection == Vector3.down)
                     {
@@ -59,14 +59,14 @@ namespace BubbleSpace
                 }
                 else if (hit.collider.tag == "Spike")
                 {
-                    front.Add(this.gameObject.GetComponent<BubbleBubble>());
+                    front.Add(this);
                     return front;
                 }
                 else if (hit.collider.tag == "Box")
                 {
 
                     canMove = false;
-                    front.Add(this.gameObject.GetComponent<BubbleBubble>());
+                    front.Add(this);
                     // Being squashed against a box marks this bubble to burst on the next
                     // Explosion pass, even though nothing shares its tile.
                     IsExplosion = true;
@@ -83,7 +83,7 @@ namespace BubbleSpace
                     }
                     else
                     {
-                        front.Add(this.gameObject.GetComponent<BubbleBubble>());
+                        front.Add(this);
                         front.AddRange(back);
                         return front;
                     }
@@ -91,7 +91,7 @@ namespace BubbleSpace
             }
             else
             {
-                front.Add(this.gameObject.GetComponent<BubbleBubble>());
+                front.Add(this);
                 return front;
             }
         }
