@@ -38,9 +38,9 @@ public class Button : MonoBehaviour
                 {
                     foreach (GameObject box in HiddenBoxes)
                     {
-                        // Layer 7 matches the layer a box gets back when it leaves the sea, so
-                        // these boxes are hit by "Box" raycasts again.
-                        box.layer = 7;
+                        // The layer a box gets back when it leaves the sea, so these boxes are hit
+                        // by "Box" raycasts again.
+                        box.layer = LayerMask.NameToLayer("Box");
                         box.tag = "Box";
                         box.transform.Find("HiddenLight").gameObject.SetActive(false);
                         box.transform.Find("SquareLight").gameObject.SetActive(true);
@@ -51,7 +51,7 @@ public class Button : MonoBehaviour
                 {
                     foreach (GameObject box in HiddenBoxes)
                     {
-                        box.layer = 8;
+                        box.layer = LayerMask.NameToLayer("Wall");
                         box.tag = "Wall";
                         box.transform.Find("HiddenLight").gameObject.SetActive(true);
                         box.transform.Find("SquareLight").gameObject.SetActive(false);
@@ -62,9 +62,9 @@ public class Button : MonoBehaviour
             {
                 foreach (GameObject box in HiddenBoxes)
                 {
-                    // Back to layer 8 with the "Wall" tag, so both movers treat these boxes as
-                    // walls.
-                    box.layer = 8;
+                    // Back to the Wall layer with the "Wall" tag, so both movers treat these boxes
+                    // as walls.
+                    box.layer = LayerMask.NameToLayer("Wall");
                     box.tag = "Wall";
                     box.transform.Find("HiddenLight").gameObject.SetActive(true);
                     box.transform.Find("SquareLight").gameObject.SetActive(false);
@@ -75,7 +75,7 @@ public class Button : MonoBehaviour
         {
             foreach (GameObject box in HiddenBoxes)
             {
-                box.layer = 8;
+                box.layer = LayerMask.NameToLayer("Wall");
                 box.tag = "Wall";
                 box.transform.Find("HiddenLight").gameObject.SetActive(true);
                 box.transform.Find("SquareLight").gameObject.SetActive(false);

@@ -459,9 +459,9 @@ public class CreaterBox : MonoBehaviour
     {
         if (IsInSea)
         {
-            // Layer 12 must match the layer that LayerMask.GetMask("BoxInSea") looks up; the other
-            // casts find the box by that layer and the tag is read as "BoxInSea".
-            gameObject.layer = 12;
+            // The other casts find the box by the BoxInSea layer, and the tag is read as
+            // "BoxInSea".
+            gameObject.layer = LayerMask.NameToLayer("BoxInSea");
             gameObject.tag = "BoxInSea";
             Color color = boxSprite.color;
             color.a = 0.5f;
@@ -471,9 +471,8 @@ public class CreaterBox : MonoBehaviour
         }
         else
         {
-            // Layer 7 must match the layer that LayerMask.GetMask("Box") looks up, so pushes and
-            // searches find the box again.
-            gameObject.layer = 7;
+            // Back on the Box layer, so pushes and searches find the box again.
+            gameObject.layer = LayerMask.NameToLayer("Box");
             gameObject.tag = "Box";
             Color color = boxSprite.color;
             color.a = 1f;

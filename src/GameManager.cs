@@ -312,7 +312,7 @@ public class GameState
                     // entering or leaving the sea.
                     StrongManBox box = element.gameObject.GetComponent<StrongManBox>();
                     box.IsInSea = copyIsBoxesInSea.Dequeue();
-                    box.gameObject.layer = box.IsInSea ? 12 : 7;
+                    box.gameObject.layer = LayerMask.NameToLayer(box.IsInSea ? "BoxInSea" : "Box");
                     box.gameObject.tag = box.IsInSea ? "BoxInSea" : "Box";
                     Color color = box.GetComponent<SpriteRenderer>().color;
                     color.a = box.IsInSea ? 0.5f : 1f;

@@ -363,9 +363,9 @@ public class StrongManBox : MonoBehaviour
             // stack there.
             if (boxHit == false)
             {
-                // Layer 12 with the "BoxInSea" tag takes the box out of "Box" raycasts; half alpha
-                // shows it is floating.
-                this.gameObject.layer = 12;
+                // The BoxInSea layer and tag take the box out of "Box" raycasts; half alpha shows
+                // it is floating.
+                this.gameObject.layer = LayerMask.NameToLayer("BoxInSea");
                 this.gameObject.tag = "BoxInSea";
                 Color color = boxSprite.color;
                 color.a = 0.5f;
@@ -378,7 +378,7 @@ public class StrongManBox : MonoBehaviour
         {
             if (IsInSea)
             {
-                this.gameObject.layer = 7;
+                this.gameObject.layer = LayerMask.NameToLayer("Box");
                 this.gameObject.tag = "Box";
                 Color color = boxSprite.color;
                 color.a = 1f;

@@ -22,7 +22,7 @@ namespace UnityEngine
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
-    /// <summary>The layer numbers; the scripts hard-code Box 7, Wall 8 and BoxInSea 12.</summary>
+    /// <summary>The game's layers by name, with the numbers they have in the game.</summary>
     public static class LayerMask
     {
         private static readonly Dictionary<string, int> layers = new Dictionary<string, int>
