@@ -43,14 +43,14 @@ public class CreaterBox : MonoBehaviour
         Collider2D[] hitTable = Physics2D.OverlapBoxAll(transform.position + curDirection * 1.25f, new Vector2(0.1f,0.1f), 0, LayerMask.GetMask("Box", "Wall"));
         if (hitTable.Length > 0)
         {
-            foreach (Collider2D hitted in hitTable)
+            foreach (Collider2D hitCollider in hitTable)
             {
-                if (hitted.tag == "Wall")
+                if (hitCollider.tag == "Wall")
                 {
                     CanMove = false;
                     return false;
                 }
-                CanMove = hitted.gameObject.GetComponent<CreaterBox>().MoveDetect(curDirection);
+                CanMove = hitCollider.gameObject.GetComponent<CreaterBox>().MoveDetect(curDirection);
                 if (!CanMove)
                 {
                     return false;
